@@ -375,14 +375,14 @@ namespace brataza.EllemexConfiguration.Helper
                     {
                         // Registry.GetValue takes a full key name, so the hive name is prefixed. A
                         // missing key or value yields null, which falls through to HKLM.
-                        value = Registry.GetValue(Path.Combine(Registry.CurrentUser.Name, values.ElementAt(0)), key, null);
+                        value = Registry.GetValue(Registry.CurrentUser.Name + "\\" + values.ElementAt(0), key, null);
                         if (value != null)
                         {
                             return value;
                         }
                     }
 
-                    value = Registry.GetValue(Path.Combine(Registry.LocalMachine.Name, values.ElementAt(1)), key, null);
+                    value = Registry.GetValue(Registry.LocalMachine.Name + "\\" + values.ElementAt(1), key, null);
                     if (value != null)
                     {
                         return value;
@@ -636,7 +636,7 @@ namespace brataza.EllemexConfiguration.Helper
         /// </summary>
         internal static object ReadCommonProperty(string path, string key)
         {
-            return Registry.GetValue(Path.Combine(Registry.CurrentUser.Name, path), key, null);
+            return Registry.GetValue(Registry.CurrentUser.Name + "\\" + path, key, null);
         }
 
         internal static string GetEllemexAccount()

@@ -76,7 +76,7 @@ namespace brataza.ReportIssue.Helper
 
                 switch (appEnumVal)
                 {
-                    case EllemexAppConstants.MediaHomeVal:
+                    case EllemexAppConstants.EllemexMediaHome:
                         if (genId64 >= EllemexAppConstants.MediaHomeIn64bitGen)
                         {
                             logFolderPath = GetApplicationFolder(app.Name, true, product);
@@ -87,11 +87,11 @@ namespace brataza.ReportIssue.Helper
                             logFolderPath = GetEllemexMediaHomeLogFolder();
                         }
                         break;
-                    case EllemexAppConstants.RecoderVal:
+                    case EllemexAppConstants.EllemexRecode:
                         logFolderPath = GetApplicationFolder(app.Name, false, product);
                         logFolderPath = Path.Combine(logFolderPath, ellemexRecoderLogFolderName);
                         break;
-                    case EllemexAppConstants.ProVal:
+                    case EllemexAppConstants.EllemexBackItUp:
                         logFolderPath = GetApplicationFolder(app.Name, true, product);
                         // Replace swaps every occurrence of the formal name in the whole path, not
                         // just the last segment, so a formal name that also appears in a parent
@@ -99,11 +99,11 @@ namespace brataza.ReportIssue.Helper
                         logFolderPath = logFolderPath.Replace(app.FormalName, app.Abbreviation);  //Workaround: the log folder of some products uses the app abbreviation instead of the formal name
                         logFolderPath = Path.Combine(logFolderPath, ellemexBackItUpLogFolderName);
                         break;
-                    case EllemexAppConstants.DuplicateManagerVal:
+                    case EllemexAppConstants.EllemexDuplicateManager:
                         logFolderPath = GetApplicationFolder(app.Name, false, product, true);
                         logFolderPath = Path.Combine(logFolderPath, ellemexBackItUpLogFolderName);
                         break;
-                    case EllemexAppConstants.BurningROMVal:
+                    case EllemexAppConstants.EllemexBurningROM:
                         if (genId64 >= EllemexAppConstants.MediaHomeIn64bitGen)
                         {
                             logFolderPath = GetApplicationFolder(app.Name, false, product);
@@ -118,7 +118,7 @@ namespace brataza.ReportIssue.Helper
                     case EllemexAppConstants.PatchesVal: //For products "Ellemex Update", "Burning ROM/StartSmart patches", "OEM preloading patches"
                         // Patch products have no folder of their own, so the Burning ROM app entry
                         // is looked up in their place and its logs are collected.
-                        app = EllemexAppConstants.GetAppNamesByValue(EllemexAppConstants.BurningROMVal);
+                        app = EllemexAppConstants.GetAppNamesByValue(EllemexAppConstants.EllemexBurningROM);
                         if (genId64 >= EllemexAppConstants.MediaHomeIn64bitGen)
                         {
                             logFolderPath = GetApplicationFolder(app.Name, false, product);
@@ -164,7 +164,7 @@ namespace brataza.ReportIssue.Helper
 
                     switch (appEnumVal)
                     {
-                        case EllemexAppConstants.MediaHomeVal:
+                        case EllemexAppConstants.EllemexMediaHome:
                             // The list is materialised so the extra roaming files can be appended;
                             // an empty folder still goes on to the extra-folder check.
                             List<string> logFiles = Directory.EnumerateFiles(logFolder, searchPattern).ToList();
@@ -193,24 +193,24 @@ namespace brataza.ReportIssue.Helper
                                 compressedFilePath = null;
                             }
                             break;
-                        case EllemexAppConstants.EllemexVisionVal:
+                        case EllemexAppConstants.EllemexVideo:
                             // Only the three fixed file names are taken, and only those that
                             // exist.
                             compressedFilePath = CompressFiles(GetLogFiles(ellemexVideoLogFiles, logFolder), zipName);
                             break;
-                        case EllemexAppConstants.RecoderVal:
+                        case EllemexAppConstants.EllemexRecode:
                             compressedFilePath = CompressFiles(GetLogFiles("*.log", logFolder), zipName);
                             break;
-                        case EllemexAppConstants.ProVal:
+                        case EllemexAppConstants.EllemexBackItUp:
                             // Goes through the file-list path, not CreateFromDirectory, so
                             // subfolders are not included and open log files can still be read.
                             compressedFilePath = CompressFolder(logFolder, searchPattern, zipName);
                             break;
-                        case EllemexAppConstants.BurningROMVal:
+                        case EllemexAppConstants.EllemexBurningROM:
                         case EllemexAppConstants.PatchesVal: //Burning ROM Patche and StartSmart Patches
                             compressedFilePath = CompressFiles(GetLogFiles(ellemexBurningROMLogFiles, logFolder), zipName);
                             break;
-                        case EllemexAppConstants.DuplicateManagerVal:
+                        case EllemexAppConstants.EllemexDuplicateManager:
                             compressedFilePath = CompressFiles(GetLogFiles(ellemexBackItUpLogFiles, logFolder), zipName);
                             break;
 

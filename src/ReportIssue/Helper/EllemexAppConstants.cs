@@ -56,6 +56,16 @@ namespace brataza.ReportIssue.Helper
         public const int Transfer = 7;
 
         /// <summary>
+        /// Patch products have no tag of their own; AppLogFetcher collects Burning ROM logs for them.
+        /// </summary>
+        public const int PatchesVal = 100;
+
+        /// <summary>
+        /// Generation id in register.xml from which MediaHome keeps its logs in Local AppData.
+        /// </summary>
+        public const int MediaHomeIn64bitGen = 20;
+
+        /// <summary>
         /// Exact, case-sensitive match on FormalName; returns the first tagged field that matches,
         /// or null when none does.
         /// </summary>

@@ -7,7 +7,7 @@ namespace brataza.ReportIssue.Helper
     /// <summary>
     /// Convert properties in Report object to zip files
     /// </summary>
-    class ObjectConvert
+    static class ObjectConvert
     {
         // sp for save property, split property name and value by sp
         private const string sp = ";";
@@ -23,7 +23,7 @@ namespace brataza.ReportIssue.Helper
             return string.Join(ObjectConvert.sp, props.Select(p => string.Format("{0}={1}", p.Name, p.GetValue(obj))));
         }
 
-        public static T FromString<T>(string s) where T : new()
+        public static T FromString<T>(this string s) where T : new()
         {
             // Empty segments are dropped, so ";;" and a trailing ";" are ignored.
             string[] ps = s.Split(spArray, StringSplitOptions.RemoveEmptyEntries);

@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net.Http;
 using System.Runtime.Serialization.Json;
 using System.Text;
@@ -31,7 +32,10 @@ namespace brataza.ReportIssue.TechSupportServices
         private const string APIKey = "YOUR_FRESHDESK_API_KEY";
         private const string path = "/api/v2/tickets";
 
-        private const string freshdeskUri = "https://" + domain + "/api/v2/tickets";
+        /// <summary>
+        /// appSettings FreshdeskUri replaces the tickets address, e.g. to reach a local test server.
+        /// </summary>
+        private static readonly string freshdeskUri = ConfigurationManager.AppSettings["FreshdeskUri"] ?? "https://" + domain + "/api/v2/tickets";
 
         private brataza.Translator.ITranslator translator;
         public const string techSupportGroupId = "2043000930744";
@@ -186,7 +190,7 @@ namespace brataza.ReportIssue.TechSupportServices
             {
                 string apiKey = APIKey + ":" + "X";
                 string authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(apiKey));
-                string uri = string.Format("https://ticketdesk.example/api/v2/tickets/{0}", requestId);
+                string uri = string.Format("{0}/{1}", freshdeskUri, requestId);
 
                 HttpResult result = await this.httpHelper.PutAsync(uri, updateJson, authorization);
                 if (result.IsSucceeded)
@@ -205,7 +209,7 @@ namespace brataza.ReportIssue.TechSupportServices
         {
             string apiKey = APIKey + ":" + "X";
             string authorization = "Basic " + Convert.ToBase64String(Encoding.UTF8.GetBytes(apiKey));
-            string uri = string.Format("https://ticketdesk.example/api/v2/tickets/{0}", requestId);
+            string uri = string.Format("{0}/{1}", freshdeskUri, requestId);
             var groupId = techSupportGroupId;
             if (isFeedback)
                 groupId = desktopFeedbackGroupId;
