@@ -38,6 +38,7 @@ namespace Freshdesk.Stub
 
         private readonly HttpListener listener = new HttpListener();
         private readonly List<Ticket> tickets = new List<Ticket>();
+        private readonly List<string> requests = new List<string>();
         private readonly Thread thread;
 
         /// <param name="prefix">e.g. http://127.0.0.1:18765/</param>
@@ -52,7 +53,10 @@ namespace Freshdesk.Stub
         /// <summary>
         /// Every request the server answered, as "METHOD path status".
         /// </summary>
-        public List<string> Requests { get; } = new List<string>();
+        public List<string> Requests
+        {
+            get { lock (tickets) { return requests.ToList(); } }
+        }
 
         public List<Ticket> Tickets
         {
@@ -92,7 +96,7 @@ namespace Freshdesk.Stub
 
                 lock (tickets)
                 {
-                    Requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + status);
+                    requests.Add(context.Request.HttpMethod + " " + context.Request.Url.AbsolutePath + " " + status);
                 }
                 byte[] body = Encoding.UTF8.GetBytes((answer ?? new JObject()).ToString());
                 context.Response.StatusCode = status;

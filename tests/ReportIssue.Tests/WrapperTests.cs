@@ -49,6 +49,15 @@ namespace ReportIssue.Tests
         public void Processed() { Calls.Add("Processed"); }
     }
 
+    public class HostTracer : IGATracer
+    {
+        public string Event { get; private set; }
+        public void SendEvent(string product, string category, string action, string label, int value, int nonInteraction)
+        {
+            Event = string.Join("|", product, category, action, label, value, nonInteraction);
+        }
+    }
+
     public class HostLicenseInfo : IEllemexLicenseInfo
     {
         public string ProductName { get; set; }
@@ -100,7 +109,7 @@ namespace ReportIssue.Tests
         }
 
         [Fact]
-        public void ContextCallbackAndLicenceAreReadFromTheHost()
+        public void ContextCallbackTracerAndLicenceReachTheHost()
         {
             var context = new AssistContextWrapper(new HostContext());
             Assert.Equal("Burn/Disc", context.ContextPath);
@@ -114,6 +123,10 @@ namespace ReportIssue.Tests
             callback.Processed();
             callback.GoBack();
             Assert.Equal(new[] { "Processing", "Processed", "GoBack" }, host.Calls);
+
+            var tracer = new HostTracer();
+            new GATracerWrapper(tracer).SendEvent("Ellemex 11", "Level1", "Ellemex Video", "LiveGuide", 1, 0);
+            Assert.Equal("Ellemex 11|Level1|Ellemex Video|LiveGuide|1|0", tracer.Event);
 
             var license = new EllemexLicenseWrapper(new HostLicense());
             IEllemexLicenseInfo info = license.GetInformation("Ellemex 11");

@@ -3,7 +3,7 @@ using System;
 namespace brataza.ReportIssue.Helper
 {
     /// <summary>
-    /// Carries a Name for an attribute target; none of the code shown here reads it.
+    /// Marks a property that holds a file path; HttpHelper.Post sends the file as a part of this Name.
     /// </summary>
     internal class FileDataMemeberAttribte:Attribute
     {
