@@ -407,7 +407,7 @@ namespace brataza.ReportIssue
       IsShowResult = false;
       IsCanSend = false;
       var screenshotZipFile = CompressFile(ScreenshotPath, "screenshot");
-      var content = this.ComposeContent(Message);
+      var content = this.ComposeContent(System.Net.WebUtility.HtmlEncode(Message));
       var footer = this.ComposeFooter();
       var strOriginalMessage = Message;
       var messageBody = header + content + footer;

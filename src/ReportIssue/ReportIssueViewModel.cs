@@ -131,8 +131,8 @@ namespace brataza.ReportIssue
     {
       var sb = new StringBuilder();
       sb.AppendLine("Original:");
-      sb.AppendLine(Subject);
-      sb.AppendLine(Message);
+      sb.AppendLine(System.Net.WebUtility.HtmlEncode(Subject));
+      sb.AppendLine(System.Net.WebUtility.HtmlEncode(Message));
       sb.AppendLine("Translated:");
       sb.AppendLine("[ELLEMEX_AUTO_TRANSLATED_STRING]");
       sb.AppendLine();

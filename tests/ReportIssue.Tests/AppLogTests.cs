@@ -44,6 +44,15 @@ namespace ReportIssue.Tests
         }
 
         [Fact]
+        public void AppOfAnUninstalledProductOrMissingFromItsProductHasNoLogs()
+        {
+            // 1030 is not installed; 1024 lists neither Recode nor BackItUp.
+            Assert.Null(AppLogFetcher.CompressAppLogs("EllemexBurningROM", 1030));
+            Assert.Null(AppLogFetcher.CompressAppLogs("EllemexRecode", 1024));
+            Assert.Null(AppLogFetcher.CompressAppLogs("EllemexBackItUp", 1024));
+        }
+
+        [Fact]
         public void ApplicationWithoutLogFilesGivesNoZip()
         {
             // The video app of the installed product: its folder is missing.

@@ -22,7 +22,7 @@ namespace ReportIssue.Tests
         {
             Assert.True(EllemexAppConstants.AreAppNameEqual("Ellemex Vision", "ellemex video"));
             Assert.True(EllemexAppConstants.AreAppNameEqual("Ellemex DuplicateManager ", "EllemexDuplicateManager"));
-            Assert.False(EllemexAppConstants.AreAppNameEqual("ellemex vision", "Ellemex Video"));
+            Assert.True(EllemexAppConstants.AreAppNameEqual("ellemex vision", "Ellemex Video"));
             Assert.False(EllemexAppConstants.AreAppNameEqual(" ", " "));
         }
 
@@ -39,10 +39,10 @@ namespace ReportIssue.Tests
         [Fact]
         public void FromStringFillsASupportedProductFromItsKey()
         {
-            SupportedProduct product = "Id=7;Name=Ellemex 2020;IdGroup=1035,1036;;Unknown=x;Applications=".FromString<SupportedProduct>();
+            SupportedProduct product = "Id=7;Name=Ellemex 2020 A=B;IdGroup=1035,1036;;Unknown=x;Applications=".FromString<SupportedProduct>();
 
             Assert.Equal("7", product.Id);
-            Assert.Equal("Ellemex 2020", product.Name);
+            Assert.Equal("Ellemex 2020 A=B", product.Name);
             Assert.Equal(new[] { "1035", "1036" }, product.IdGroup.ToArray());
             Assert.Null(product.Applications);
         }

@@ -16,6 +16,8 @@ namespace ReportIssue.Tests
             Assert.Equal("ddl_question", query.__EVENTTARGET);
             Assert.Equal("TECHPROBLEM", query.ddl_question);
             Assert.Equal("0", query.ddl_product);
+            Assert.Null(query.btn_Send);
+            Assert.Equal("Send", TechSupportServiceDatabase.GetFormDataForCommit().btn_Send);
             Assert.NotSame(TechSupportServiceDatabase.GetFormDataForCommit(), query);
         }
 

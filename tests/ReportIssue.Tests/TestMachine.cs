@@ -6,7 +6,8 @@ namespace ReportIssue.Tests
 {
     /// <summary>
     /// Seeds the registry and AppData once, before anything reads the config: product line 1036
-    /// (Ellemex 2020) and 1024 (Ellemex 11, with the ControlCenter) are installed.
+    /// (Ellemex 2020, the ControlCenter's install folder) and 1024 (Ellemex 11, the ControlCenter's
+    /// name and version) are installed.
     /// </summary>
     static class TestMachine
     {
@@ -22,9 +23,10 @@ namespace ReportIssue.Tests
             SetValues(Registry.LocalMachine, apps2020 + "BurningROM", "ProductName", "Ellemex Burning ROM", "ProductVersion", "22.0.1", "ELLEMEX.APPID", 10);
             SetValues(Registry.LocalMachine, apps2020 + "Recode", "ProductName", "Ellemex Recode", "ProductVersion", "22.0.2", "ELLEMEX.APPID", 12);
             SetValues(Registry.LocalMachine, apps2020 + "Foreign", "ProductName", "Other App", "ProductVersion", "1.0", "ELLEMEX.APPID", 99);
+            SetValues(Registry.LocalMachine, apps2020 + "NCC", "ELLEMEX.APPID", 63);
+            SetValues(Registry.LocalMachine, apps2020 + @"NCC\UserProperties", "INSTALLDIR", NccInstallDir);
             const string ncc = @"Software\Ellemex\Ellemex 11\Installer\Applications\NCC";
             SetValues(Registry.LocalMachine, ncc, "ProductName", "Ellemex ControlCenter", "ProductVersion", "11.0.5", "ELLEMEX.APPID", 63);
-            SetValues(Registry.LocalMachine, ncc + @"\UserProperties", "INSTALLDIR", NccInstallDir);
 
             WriteFiles(Path.Combine(Roaming, "Ellemex", "Ellemex 2020", "Ellemex Burning ROM"), "EllemexHistory.log", "other.txt");
             WriteFiles(Path.Combine(Roaming, "Ellemex", "Ellemex 2020", "Ellemex Recode", "Xml", "Logs"), "a.log", "b.log", "notes.txt");

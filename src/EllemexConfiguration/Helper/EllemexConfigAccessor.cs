@@ -436,8 +436,8 @@ namespace brataza.EllemexConfiguration.Helper
                     return null;
                 }
 
-                // Stays true until the first installed product line is passed. Only product lines
-                // after it in config order are searched, never that line itself.
+                // Stays true until the first installed product line is reached. That line and the
+                // product lines after it in config order are searched.
                 bool findTarget = true;
 
                 foreach (var generation in this.ellemexConfig.Items)
@@ -449,7 +449,6 @@ namespace brataza.EllemexConfiguration.Helper
                         if (pl == productLine)
                         {
                             findTarget = false;
-                            continue;
                         }
 
                         if (findTarget)

@@ -47,8 +47,8 @@ namespace brataza.ReportIssue.Helper
         public static Random r = new Random(DateTime.Now.Millisecond);
 
         /// <summary>
-        /// Returns null when the app name is unknown or the product has no matching app entry; the
-        /// path is not checked for existence here, so callers must test it.
+        /// Returns null when the app name is unknown, the product is not installed or has no
+        /// matching app entry; the path is not checked for existence here, so callers must test it.
         /// </summary>
         public static string GetAppLogFolder(string appFormalName, int productGroupId)
         {
@@ -56,7 +56,7 @@ namespace brataza.ReportIssue.Helper
 
             EllemexProduct product = EllemexConfigAccessor.Instance.GetProductByProductGroupId(productGroupId);
             // Only Recode and Burning ROM fall back to the supported-product list; for any other
-            // uninstalled product, product stays null and the app branch below dereferences it.
+            // uninstalled product, product stays null and no folder is looked up.
             if (product == null) //not installed yet or not supported
             {
                 //For Burning ROM (productGroupId=1037) and Ellemex Recode (productGroupId=1035), still provide the log collection
@@ -68,7 +68,7 @@ namespace brataza.ReportIssue.Helper
 
             EllemexAppTagAttribute app = EllemexAppConstants.GetAppNamesByFormalName(appFormalName, out int appEnumVal);
 
-            if (app != null)
+            if (app != null && product != null)
             {
                 // A GenId that does not parse leaves genId64 at 0, which always selects the
                 // older-generation branches below.
@@ -80,7 +80,7 @@ namespace brataza.ReportIssue.Helper
                         if (genId64 >= EllemexAppConstants.MediaHomeIn64bitGen)
                         {
                             logFolderPath = GetApplicationFolder(app.Name, true, product);
-                            logFolderPath = Path.Combine(logFolderPath, mediaHomeLogFolderName);
+                            logFolderPath = logFolderPath == null ? null : Path.Combine(logFolderPath, mediaHomeLogFolderName);
                         }
                         else
                         {
@@ -89,19 +89,19 @@ namespace brataza.ReportIssue.Helper
                         break;
                     case EllemexAppConstants.EllemexRecode:
                         logFolderPath = GetApplicationFolder(app.Name, false, product);
-                        logFolderPath = Path.Combine(logFolderPath, ellemexRecoderLogFolderName);
+                        logFolderPath = logFolderPath == null ? null : Path.Combine(logFolderPath, ellemexRecoderLogFolderName);
                         break;
                     case EllemexAppConstants.EllemexBackItUp:
                         logFolderPath = GetApplicationFolder(app.Name, true, product);
                         // Replace swaps every occurrence of the formal name in the whole path, not
                         // just the last segment, so a formal name that also appears in a parent
                         // folder is rewritten there too.
-                        logFolderPath = logFolderPath.Replace(app.FormalName, app.Abbreviation);  //Workaround: the log folder of some products uses the app abbreviation instead of the formal name
-                        logFolderPath = Path.Combine(logFolderPath, ellemexBackItUpLogFolderName);
+                        logFolderPath = logFolderPath?.Replace(app.FormalName, app.Abbreviation);  //Workaround: the log folder of some products uses the app abbreviation instead of the formal name
+                        logFolderPath = logFolderPath == null ? null : Path.Combine(logFolderPath, ellemexBackItUpLogFolderName);
                         break;
                     case EllemexAppConstants.EllemexDuplicateManager:
                         logFolderPath = GetApplicationFolder(app.Name, false, product, true);
-                        logFolderPath = Path.Combine(logFolderPath, ellemexBackItUpLogFolderName);
+                        logFolderPath = logFolderPath == null ? null : Path.Combine(logFolderPath, ellemexBackItUpLogFolderName);
                         break;
                     case EllemexAppConstants.EllemexBurningROM:
                         if (genId64 >= EllemexAppConstants.MediaHomeIn64bitGen)

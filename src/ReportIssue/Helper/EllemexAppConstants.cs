@@ -176,14 +176,12 @@ namespace brataza.ReportIssue.Helper
             if (appName1.Equals(appName2, StringComparison.OrdinalIgnoreCase))
                 return true;
 
-            // This replacement is case-sensitive, so "ellemex vision" is not mapped, although the
-            // later comparisons ignore case.
-            if (appName1.Equals("Ellemex Vision"))
+            if (appName1.Equals("Ellemex Vision", StringComparison.OrdinalIgnoreCase))
             {
                 appName1 = "Ellemex Video";
             }
 
-            if (appName2.Equals("Ellemex Vision"))
+            if (appName2.Equals("Ellemex Vision", StringComparison.OrdinalIgnoreCase))
             {
                 appName2 = "Ellemex Video";
             }

@@ -46,10 +46,10 @@ namespace brataza.ReportIssue.Helper
 
         /// <summary>
         /// Lowercase-only letter group with no IgnoreCase option: a capitalized name such as
-        /// "Ellemex 11 Standard" matches only from "xlatec", and group 2 is still the number, here
-        /// "11".
+        /// "Ellemex 11 Standard" matches only from "llemex", and group 2 is still the number, here
+        /// "11". The edition is optional, so "Ellemex 11" matches too.
         /// </summary>
-        private const string productPattern = @"([a-z]+) ([0-9]+) ([a-z]*)";
+        private const string productPattern = @"([a-z]+) ([0-9]+) ?([a-z]*)";
         /// <summary>
         /// The product group whose installed apps are searched for the control center entry in
         /// GetNCCAppInfo.
@@ -64,15 +64,14 @@ namespace brataza.ReportIssue.Helper
         public static ICollection<ApplicationInfo> GetInstalledApplicationNameVersions(int productGroudId)
         {
             ICollection<ApplicationInfo> nps =  GetInstalledApplicationNameVersionsImpl(productGroudId);
-            // The control center entry is added only when the product itself has installed apps,
-            // so an empty result stays empty. Returns null when the product is unknown.
+            // The control center entry is added only when the product itself has installed apps
+            // and does not list it already, so an empty result stays empty. Returns null when the
+            // product is unknown.
             if (nps != null && nps.Any())
             {
                 ApplicationInfo nccAppInfo = GetNCCAppInfo();
-                if (nccAppInfo != null)
+                if (nccAppInfo != null && !nps.Any(ai => ai.Name == nccAppInfo.Name))
                 {
-                    // If the product is itself group 1024, the control center entry may now appear
-                    // twice in the collection.
                     nps.Add(nccAppInfo);
                 }
             }
@@ -340,10 +339,12 @@ namespace brataza.ReportIssue.Helper
                                     {
                                         // For new keys, target lnk file \ Uninstall Link,to find exe actual file path             
                                         string fullPath = valueKeyNames[0];
+                                        // A value name that is no path, or names a missing file, is skipped.
+                                        if (fullPath.IndexOf('\\') < 0 || !File.Exists(fullPath)) continue;
                                         // Get folder path of actual installed app
                                         string folderPath = fullPath.Substring(0, fullPath.LastIndexOf('\\'));
-                                        System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(fullPath);
-                                        // The file version is written as
+                                        System.Diagnostics.FileVersionInfo myFileVersionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(GetShortcutTarget(fullPath));
+                                        // The file version of the shortcut's target is written as
                                         // major.minor.build.private, for example 19.1.2.3.
                                         string productVerisionString = string.Format("{0}.{1}.{2}.{3}", myFileVersionInfo.FileMajorPart, myFileVersionInfo.FileMinorPart, myFileVersionInfo.FileBuildPart, myFileVersionInfo.FilePrivatePart);
                                         // get app name 
@@ -382,6 +383,34 @@ namespace brataza.ReportIssue.Helper
             }
             #endregion
             return rc;
+        }
+
+        /// <summary>
+        /// The target of a shell link (.lnk): the local base path in its LinkInfo. Any other file,
+        /// or a link without a local base path, is returned as it is.
+        /// </summary>
+        private static string GetShortcutTarget(string path)
+        {
+            if (!path.EndsWith(".lnk", StringComparison.OrdinalIgnoreCase))
+            {
+                return path;
+            }
+
+            byte[] link = File.ReadAllBytes(path);
+            int linkFlags = BitConverter.ToInt32(link, 0x14);
+            int linkInfo = 0x4C; // after the header
+            if ((linkFlags & 1) != 0) // HasLinkTargetIDList: skip the ID list
+            {
+                linkInfo += 2 + BitConverter.ToUInt16(link, linkInfo);
+            }
+            // HasLinkInfo, with VolumeIDAndLocalBasePath in the LinkInfo flags
+            if ((linkFlags & 2) == 0 || (BitConverter.ToInt32(link, linkInfo + 8) & 1) == 0)
+            {
+                return path;
+            }
+
+            int start = linkInfo + BitConverter.ToInt32(link, linkInfo + 16);
+            return System.Text.Encoding.Default.GetString(link, start, Array.IndexOf(link, (byte) 0, start) - start);
         }
         /// <summary>
         /// Get Applications names and versions.

@@ -15,7 +15,7 @@ namespace brataza.ReportIssue.Helper
         private static readonly char[] spEqualArray = "=".ToArray();
         /// <summary>
         /// Writes only public string properties that are not null, as "Name=value" pairs joined by
-        /// ";". A value containing ";" or "=" will not read back correctly.
+        /// ";". A value containing ";" will not read back correctly.
         /// </summary>
         public static string FromObject(object obj)
         {
@@ -31,7 +31,8 @@ namespace brataza.ReportIssue.Helper
             var props = t.GetType().GetProperties();
             foreach (var item in ps)
             {
-                var items = item.Split(spEqualArray, StringSplitOptions.RemoveEmptyEntries);
+                // Split at the first "=" only, so a value may itself contain "=".
+                var items = item.Split(spEqualArray, 2, StringSplitOptions.RemoveEmptyEntries);
                 // Property names are matched case-sensitively. Unknown names are skipped.
                 PropertyInfo pi = props.FirstOrDefault(p => p.Name == items[0]);
                 if (pi != null)

@@ -145,9 +145,9 @@ namespace brataza.ReportIssue.TechSupportServices
                     translatedStr = "Subject: " + translatedStr;
                 }
 
-                // Keeps line breaks and runs of spaces in the HTML description. For example, "a
-                // b\r\nc" becomes "a&nbsp;&nbsp;b<br/>c".
-                translatedStr = translatedStr.Replace("\r\n", "<br/>");
+                // HTML-encodes the text and keeps its line breaks and runs of spaces in the HTML
+                // description. For example, "a  b\r\nc" becomes "a&nbsp;&nbsp;b<br/>c".
+                translatedStr = System.Net.WebUtility.HtmlEncode(translatedStr).Replace("\r\n", "<br/>");
                 translatedStr = translatedStr.Replace(" ", "&nbsp;");
                 // When translation fails or is blank, Description is posted unchanged.
                 postData.Description = postData.Description.Replace("[ELLEMEX_AUTO_TRANSLATED_STRING]", translatedStr);

@@ -216,8 +216,8 @@ namespace brataza.ReportIssue.TechSupportServices
         /// <summary>
         /// Builds a postback that acts like a change of the question dropdown to "Technical
         /// problem". __EVENTTARGET names that dropdown so the page handles it as a change of that
-        /// control. Each call starts from a fresh FormData, so only the copied state and the
-        /// question differ from the defaults.
+        /// control. Each call starts from a fresh FormData, so only the copied state, the question
+        /// and the Send button, which a dropdown change does not post, differ from the defaults.
         /// </summary>
         public static FormData GetFormDataForQuery()
         {
@@ -227,6 +227,7 @@ namespace brataza.ReportIssue.TechSupportServices
             formData.__EVENTVALIDATION = FormDataTechinalProblem.__EVENTVALIDATION;
             formData.__EVENTTARGET = "ddl_question";
             formData.ddl_question = Question[1].Id;
+            formData.btn_Send = null;
 
             return formData;
         }
