@@ -244,9 +244,7 @@ namespace brataza.ReportIssue.Helper
                 return null;
             }
 
-            // The numbers are the Environment.SpecialFolder values for LocalApplicationData and
-            // ApplicationData.
-            int specialFolder = isLocalUserFolder ? 28 : 26; //28: LOCAL_APPDATA (Local), 26: APPDATA (Roaming)
+            Environment.SpecialFolder specialFolder = isLocalUserFolder ? Environment.SpecialFolder.LocalApplicationData : Environment.SpecialFolder.ApplicationData;
             string folder = app.SubFolder;
 
             //Workaround: For Duplicate Manager, the Gen Name (like 2018(in Ellemex 2018)) needs to be used along with the subfolder
@@ -255,7 +253,7 @@ namespace brataza.ReportIssue.Helper
                 folder = product.GenName + "\\" + folder;
             }
 
-            return Path.Combine(Environment.GetFolderPath((Environment.SpecialFolder)specialFolder), ellemex, folder);
+            return Path.Combine(Environment.GetFolderPath(specialFolder), ellemex, folder);
         }
 
         //Local: AppData\\Local\\Ellemex\\$AppSubFolder
@@ -269,12 +267,12 @@ namespace brataza.ReportIssue.Helper
                 return null;
             }
 
-            int specialFolder = isLocalUserFolder ? 28 : 26; //28: LOCAL_APPDATA (Local), 26: APPDATA (Roaming)
+            Environment.SpecialFolder specialFolder = isLocalUserFolder ? Environment.SpecialFolder.LocalApplicationData : Environment.SpecialFolder.ApplicationData;
 
             // Falls back to the untranslated subfolder if translation gives an empty string.
             string folder = GetTranslatedSubFolder(app.SubFolder);
 
-            return Path.Combine(Environment.GetFolderPath((Environment.SpecialFolder)specialFolder), ellemex, (!string.IsNullOrEmpty(folder)) ? folder : app.SubFolder);
+            return Path.Combine(Environment.GetFolderPath(specialFolder), ellemex, (!string.IsNullOrEmpty(folder)) ? folder : app.SubFolder);
         }
 
         private static string GetTranslatedSubFolder(string subFolder)
