@@ -111,8 +111,8 @@ namespace brataza.ReportIssue.Helper
                         else
                         {
                             // Older Burning ROM generations keep logs under the next generation's
-                            // folder name; GetApplicationFolder2 rewrites the subfolder for that.
-                            logFolderPath = GetApplicationFolder2(app.Name, false, product);
+                            // folder name; GetTranslatedApplicationFolder rewrites the subfolder for that.
+                            logFolderPath = GetTranslatedApplicationFolder(app.Name, false, product);
                         }
                         break;
                     case EllemexAppConstants.PatchesVal: //For products "Ellemex Update", "Burning ROM/StartSmart patches", "OEM preloading patches"
@@ -125,7 +125,7 @@ namespace brataza.ReportIssue.Helper
                         }
                         else
                         {
-                            logFolderPath = GetApplicationFolder2(app.Name, false, product);
+                            logFolderPath = GetTranslatedApplicationFolder(app.Name, false, product);
                         }
                         break;
                     default:
@@ -258,7 +258,7 @@ namespace brataza.ReportIssue.Helper
 
         //Local: AppData\\Local\\Ellemex\\$AppSubFolder
         //Non local: AppData\\Roaming\\Ellemex\\$AppSubFolder
-        private static string GetApplicationFolder2(string appName, bool isLocalUserFolder, EllemexProduct product)
+        private static string GetTranslatedApplicationFolder(string appName, bool isLocalUserFolder, EllemexProduct product)
         {
             EllemexApplication app = product.Apps.FirstOrDefault(candidate => candidate.Name == appName);
             if (app == null)
