@@ -22,8 +22,8 @@ namespace brataza.ReportIssue.Helper
         /// The installation registry path is turned into the installer path by replacing
         /// "Installation" with "Installer", then "Applications" is appended.
         /// </summary>
-        private const string reg1Key = "Installation";
-        private const string reg2Key = "Installer";
+        private const string installationKey = "Installation";
+        private const string installerKey = "Installer";
 
         private const string regAppKey = "Applications";
         private const string regPNKey = "ProductName";
@@ -41,8 +41,8 @@ namespace brataza.ReportIssue.Helper
         /// </summary>
         private const string unformalPattern2 = "^Ellemex ([0-9]+)$";
 
-        private static readonly Regex regUnformal1 = new Regex("^Ellemex ([0-9]+) (Standard|Platinum|Trial|Classic)");
-        private static readonly Regex regUnformal2 = new Regex("^Ellemex ([0-9]+)$");
+        private static readonly Regex regUnformal1 = new Regex(unformalPattern1);
+        private static readonly Regex regUnformal2 = new Regex(unformalPattern2);
 
         /// <summary>
         /// Lowercase-only letter group with no IgnoreCase option: a capitalized name such as
@@ -101,7 +101,7 @@ namespace brataza.ReportIssue.Helper
         /// </summary>
         public static ICollection<string> GetAllApplicationNameVersionsByProductName(string productName)
         {
-            ICollection<string> apps = null; ;
+            ICollection<string> apps = null;
             string gId = getGenerationIdFromProductName(productName);
 
 
@@ -247,7 +247,7 @@ namespace brataza.ReportIssue.Helper
             {
                 if (!Commons.IsNullOrWhiteSpace(product.InstallionRegistryHKLM))
                 {
-                    ICollection<ApplicationInfo> ans = GetApplicationNameVersionsFromRegistry(Path.Combine(product.InstallionRegistryHKLM.Replace(reg1Key, reg2Key), regAppKey));
+                    ICollection<ApplicationInfo> ans = GetApplicationNameVersionsFromRegistry(Path.Combine(product.InstallionRegistryHKLM.Replace(installationKey, installerKey), regAppKey));
                     if (!Commons.IsNullorEmptyT(ans))
                     {
                         // Only apps whose registry id matches an app configured for the product
@@ -260,7 +260,7 @@ namespace brataza.ReportIssue.Helper
                     Logger.Warn("Can not get product InstallionRegisterKey", tag);
                 }
             }
-            else if (productGroudId == 1035 || productGroudId == 1037)
+            else if (productGroudId == EllemexProductConstants.Recode || productGroudId == EllemexProductConstants.BurningROM)
             {
                 EllemexProduct tnsproduct = EllemexConfigAccessor.Instance.GetSupportedProductByProductGroupId(productGroudId);
                 if (tnsproduct != null)
@@ -427,7 +427,7 @@ namespace brataza.ReportIssue.Helper
             {
                 if (!Commons.IsNullOrWhiteSpace(product.InstallionRegistryHKLM))
                 {
-                    ICollection<ApplicationInfo> ans = GetApplicationNameVersionsFromRegistry(Path.Combine(product.InstallionRegistryHKLM.Replace(reg1Key, reg2Key), regAppKey));
+                    ICollection<ApplicationInfo> ans = GetApplicationNameVersionsFromRegistry(Path.Combine(product.InstallionRegistryHKLM.Replace(installationKey, installerKey), regAppKey));
                     if (!Commons.IsNullorEmptyT(ans))
                     {
                         apps = ans.Where(tApp => product.Apps.Any(a => a.Id == tApp.AppId)).ToList();
