@@ -432,7 +432,7 @@ namespace brataza.ReportIssue
         Subject = strSubject,
         OriginalMessage = strOriginalMessage,
         Description = messageBody,
-        GroupId = "2043001283544",
+        GroupId = FreshdeskService.desktopFeedbackGroupId,
         Status = "2",
         Priority = "1"
       };

@@ -35,7 +35,7 @@ namespace brataza.ReportIssue.TechSupportServices
         /// <summary>
         /// appSettings FreshdeskUri replaces the tickets address, e.g. to reach a local test server.
         /// </summary>
-        private static readonly string freshdeskUri = ConfigurationManager.AppSettings["FreshdeskUri"] ?? "https://" + domain + "/api/v2/tickets";
+        private static readonly string freshdeskUri = ConfigurationManager.AppSettings["FreshdeskUri"] ?? "https://" + domain + path;
 
         private brataza.Translator.ITranslator translator;
         public const string techSupportGroupId = "2043000930744";
