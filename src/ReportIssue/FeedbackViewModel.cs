@@ -600,7 +600,7 @@ namespace brataza.ReportIssue
     {
       if (string.IsNullOrEmpty(file))
       {
-        return (null);
+        return null;
       }
       var zipFileDirectory = Path.Combine(Path.Combine(Path.GetTempPath(), "EllemexKnowHowPLUS\\ScreenShots"), zipName + ".zip");
       try
@@ -635,7 +635,7 @@ namespace brataza.ReportIssue
         return null;
       }
 
-      return (zipFileDirectory);
+      return zipFileDirectory;
     }
 
     private void SendGATrackingAfterSendingSuccess()
