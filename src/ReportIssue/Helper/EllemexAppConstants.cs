@@ -96,9 +96,6 @@ namespace brataza.ReportIssue.Helper
         public static EllemexAppTagAttribute GetAppNamesByFormalName(string formalName, out int value)
         {
             value = -1;
-            // An instance is passed to GetValue, but const fields are static, so the instance is
-            // never read.
-            EllemexAppConstants newMe = new EllemexAppConstants();
             foreach (FieldInfo fi in typeof(EllemexAppConstants).GetFields())
             {
                 var attributes = fi.GetCustomAttributes(typeof(EllemexAppTagAttribute), false);
@@ -108,7 +105,7 @@ namespace brataza.ReportIssue.Helper
                     // Throws when formalName is null.
                     if (formalName.Contains(nsnta.FormalName))
                     {
-                        value = (int)fi.GetValue(newMe);
+                        value = (int)fi.GetValue(null);
                         return nsnta;
                     }
                 }
@@ -123,7 +120,6 @@ namespace brataza.ReportIssue.Helper
         public static EllemexAppTagAttribute GetAppNamesByValue(int appValue)
         {
             FieldInfo[] fields = typeof(EllemexAppConstants).GetFields();
-            EllemexAppConstants newMe = new EllemexAppConstants();
 
             foreach (FieldInfo fi in fields)
             {
@@ -133,7 +129,7 @@ namespace brataza.ReportIssue.Helper
                     EllemexAppTagAttribute nsnta = attributes[0] as EllemexAppTagAttribute;
                     // Only tagged fields reach this cast, and all of them are int constants, so
                     // the unboxing cannot fail for the fields as declared.
-                    if ((int)fi.GetValue(newMe) == appValue)
+                    if ((int)fi.GetValue(null) == appValue)
                     {
                         return nsnta;
                     }
