@@ -78,10 +78,10 @@ namespace brataza.ReportIssue.Helper
                 var attributes = fi.GetCustomAttributes(typeof(EllemexAppTagAttribute), false);
                 if (attributes != null && attributes.Length > 0)
                 {
-                    EllemexAppTagAttribute nsnta = attributes[0] as EllemexAppTagAttribute;
-                    if (nsnta.FormalName == formalName)
+                    EllemexAppTagAttribute appTag = attributes[0] as EllemexAppTagAttribute;
+                    if (appTag.FormalName == formalName)
                     {
-                        return nsnta;
+                        return appTag;
                     }
                 }
             }
@@ -101,12 +101,12 @@ namespace brataza.ReportIssue.Helper
                 var attributes = fi.GetCustomAttributes(typeof(EllemexAppTagAttribute), false);
                 if (attributes != null && attributes.Length > 0)
                 {
-                    EllemexAppTagAttribute nsnta = attributes[0] as EllemexAppTagAttribute;
+                    EllemexAppTagAttribute appTag = attributes[0] as EllemexAppTagAttribute;
                     // Throws when formalName is null.
-                    if (formalName.Contains(nsnta.FormalName))
+                    if (formalName.Contains(appTag.FormalName))
                     {
                         value = (int)fi.GetValue(null);
-                        return nsnta;
+                        return appTag;
                     }
                 }
             }
@@ -126,12 +126,12 @@ namespace brataza.ReportIssue.Helper
                 var attributes = fi.GetCustomAttributes(typeof(EllemexAppTagAttribute), false);
                 if (attributes != null && attributes.Length > 0)
                 {
-                    EllemexAppTagAttribute nsnta = attributes[0] as EllemexAppTagAttribute;
+                    EllemexAppTagAttribute appTag = attributes[0] as EllemexAppTagAttribute;
                     // Only tagged fields reach this cast, and all of them are int constants, so
                     // the unboxing cannot fail for the fields as declared.
                     if ((int)fi.GetValue(null) == appValue)
                     {
-                        return nsnta;
+                        return appTag;
                     }
                 }
             }
@@ -150,8 +150,8 @@ namespace brataza.ReportIssue.Helper
                 var attributes = fi.GetCustomAttributes(typeof(EllemexAppTagAttribute), false);
                 if (attributes != null && attributes.Length > 0)
                 {
-                    EllemexAppTagAttribute nsnta = attributes[0] as EllemexAppTagAttribute;
-                    yield return nsnta;
+                    EllemexAppTagAttribute appTag = attributes[0] as EllemexAppTagAttribute;
+                    yield return appTag;
                 }
             }
         }

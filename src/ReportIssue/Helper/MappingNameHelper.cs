@@ -11,8 +11,8 @@ namespace brataza.ReportIssue.Helper
     {
         public static string MapAppFormalName2Abbrevitation(string formalName)
         {
-            EllemexAppTagAttribute nsnta = EllemexAppConstants.GetAppNamesByFormalName(formalName);
-            return nsnta == null ? null : nsnta.Abbreviation;
+            EllemexAppTagAttribute appTag = EllemexAppConstants.GetAppNamesByFormalName(formalName);
+            return appTag == null ? null : appTag.Abbreviation;
         }
 
         public static string MapLanguage(string formalName, string language)
@@ -21,10 +21,10 @@ namespace brataza.ReportIssue.Helper
             // lowercase.
             language = language.ToLower();
 
-            EllemexAppTagAttribute nsnta = EllemexAppConstants.GetAppNamesByFormalName(formalName);
-            // Throws NullReferenceException when formalName matches no tag, because nsnta is used
+            EllemexAppTagAttribute appTag = EllemexAppConstants.GetAppNamesByFormalName(formalName);
+            // Throws NullReferenceException when formalName matches no tag, because appTag is used
             // without a null check.
-            string languages = nsnta.Languages;
+            string languages = appTag.Languages;
             // This is a substring test, so "en" also matches because of "en-us" and is returned
             // unchanged.
             if (languages.Contains(language))
@@ -55,8 +55,8 @@ namespace brataza.ReportIssue.Helper
 
         public static string MapAppFormalName2Name(string formalName)
         {
-            EllemexAppTagAttribute nsnta = EllemexAppConstants.GetAppNamesByFormalName(formalName);
-            return nsnta == null ? null : nsnta.Name;
+            EllemexAppTagAttribute appTag = EllemexAppConstants.GetAppNamesByFormalName(formalName);
+            return appTag == null ? null : appTag.Name;
         }
     }
 }
