@@ -282,14 +282,14 @@ namespace brataza.ReportIssue
       List<SupportedProduct> supportedProduct = new List<SupportedProduct>();
       foreach(var productApps in supportedProductApplications)
       {
-        SupportedProduct onekProduct = productApps.Key.FromString<SupportedProduct>();
-        if (onekProduct != null)
+        SupportedProduct product = productApps.Key.FromString<SupportedProduct>();
+        if (product != null)
         {
           if (productApps.Value != null)
           {
-            onekProduct.Applications = new List<string>(productApps.Value);
+            product.Applications = new List<string>(productApps.Value);
           }
-          supportedProduct.Add(onekProduct);
+          supportedProduct.Add(product);
         }
       }
 

@@ -94,12 +94,12 @@ namespace brataza.EllemexConfiguration.Helper
             {
                 // On an empty list FirstOrDefault yields a default KeyValuePair whose Value is
                 // null, hence the -1 result.
-                NEROGENERATIONPRODUCTLINE notNull =
+                NEROGENERATIONPRODUCTLINE productLine =
                     EllemexConfigReader.Instance.AvailableProducts.FirstOrDefault().Value;
-                if (notNull != null)
+                if (productLine != null)
                 {
                     // Throws if the configured id is not an integer.
-                    return int.Parse(notNull.id);
+                    return int.Parse(productLine.id);
                 }
 
                 return -1;
